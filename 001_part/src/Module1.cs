@@ -384,6 +384,38 @@ internal partial class Module1
         return result;
     }
 
+    /// <summary>
+    /// Writes the product name of the current settings at offset 240 as ASCII, NUL-terminated.
+    /// </summary>
+    internal static unsafe int Esp11GetOrderCode(SG8101* pSG8101data, PRONTO81.G9P21_FAMOS G9P21data)
+    {
+        WriteText((byte*)pSG8101data + 240, 64, G9P21data.GetProductName());
+        return 0;
+    }
+
+    /// <summary>
+    /// Writes the recorded error messages at offset 1024, one a line, and returns their count.
+    /// </summary>
+    internal static unsafe int Esp11CheckDLLError(SG8101* pSG8101data, PRONTO81.G9P21_FAMOS G9P21data)
+    {
+        WriteText((byte*)pSG8101data + 1024, 512, string.Join("\r\n", G9P21data.ErrorWarning.ErrorMessage));
+        return G9P21data.ErrorWarning.CountError;
+    }
+
+    /// <summary>
+    /// Writes the text as ASCII into a field of Size bytes; it is cut to leave room for the NUL.
+    /// </summary>
+    private static unsafe void WriteText(byte* destination, int Size, string text)
+    {
+        byte[] bytes = System.Text.Encoding.ASCII.GetBytes(text);
+        int length = System.Math.Min(bytes.Length, Size - 1);
+        for (int index = 0; index < length; index++)
+        {
+            destination[index] = bytes[index];
+        }
+        destination[length] = 0;
+    }
+
     internal static unsafe int SG8100ChkPara(SG8101* pSG8101data)
     {
         byte* data = (byte*)pSG8101data;
