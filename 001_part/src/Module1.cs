@@ -403,12 +403,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Writes the text as ASCII into a field of Size bytes; it is cut to leave room for the NUL.
+    /// Writes the text as ASCII into a field of size bytes; it is cut to leave room for the NUL.
     /// </summary>
-    private static unsafe void WriteText(byte* destination, int Size, string text)
+    private static unsafe void WriteText(byte* destination, int size, string text)
     {
         byte[] bytes = System.Text.Encoding.ASCII.GetBytes(text);
-        int length = System.Math.Min(bytes.Length, Size - 1);
+        int length = System.Math.Min(bytes.Length, size - 1);
         for (int index = 0; index < length; index++)
         {
             destination[index] = bytes[index];
