@@ -31,15 +31,15 @@ namespace Tests
         /// <summary>
         /// An SG-8101 in package CG, 20 ppm, -40 to 105, OE, at 27.12 MHz.
         /// </summary>
-        static void FillSG8101(byte* data, Model model, RiseFallTime riseFallTime, double frequency)
+        static void FillSG8101(byte* data)
         {
-            *(double*)(data + 16) = frequency;
-            *(int*)(data + 2016) = (int)model;
+            *(double*)(data + 16) = 27.12;
+            *(int*)(data + 2016) = (int)Model.SG_8101;
             *(int*)(data + 2020) = (int)FreqTolerance.ppm20;
             *(int*)(data + 2024) = (int)PKG.CG;
             *(int*)(data + 2028) = (int)Temperature.m40p105;
             *(int*)(data + 2032) = (int)Function.OE;
-            *(int*)(data + 2040) = (int)riseFallTime;
+            *(int*)(data + 2040) = (int)RiseFallTime.Default;
             *(int*)(data + 2052) = (int)SPREAD_TYPE.DOWN_20;
             *(int*)(data + 2056) = (int)MODULATION_FREQUENCY.RATE25p4k;
             *(int*)(data + 2060) = (int)MODULATION_PROFILE.TRIANGLE;
@@ -174,7 +174,7 @@ namespace Tests
         {
             SG8101 settings = new SG8101();
             byte* data = (byte*)&settings;
-            FillSG8101(data, Model.SG_8101, RiseFallTime.Default, 27.12);
+            FillSG8101(data);
 
             Assert.Equal(0, Module1.SG8100ChkPara(&settings));
             Assert.Equal("SG-8101CG 27.120000MHz TCHPA", TextAt(data, 240));
@@ -190,7 +190,7 @@ namespace Tests
         {
             SG8101 settings = new SG8101();
             byte* data = (byte*)&settings;
-            FillSG8101(data, Model.SG_8101, RiseFallTime.Default, 27.12);
+            FillSG8101(data);
             byte[] blank = BlankPart(Model.SG_8101);
             Programmer.Page0 = blank;
             Module1.Esp11PROMDataRead(&settings, 0);
@@ -217,7 +217,7 @@ namespace Tests
         {
             SG8101 settings = new SG8101();
             byte* data = (byte*)&settings;
-            FillSG8101(data, Model.SG_8101, RiseFallTime.Default, 27.12);
+            FillSG8101(data);
             Programmer.Page0 = BlankPart(Model.SG_8101);
             Module1.Esp11PROMDataRead(&settings, 0);
             Module1.Esp11CalMemPri(&settings, G9P21_FAMOS.Instance);
