@@ -100,8 +100,8 @@ namespace Tests
             famos.GetMemory4CSELSearchGUI(Model.SG_8018, PKG.CG, false, FreqTolerance.ppm50, Temperature.m40p105, Function.ST,
                 RiseFallTime.Fast, 50.0, SPREAD_TYPE.CENTER_02, MODULATION_FREQUENCY.RATE25p4k, MODULATION_PROFILE.TRIANGLE);
             Assert.Equal(0, famos.ErrorWarning.CountError);
-            // The blank part reads as OE, and the suffix gives the part's own function.
-            Assert.Equal("SG-8018CG 50.000000MHz TJHPB", famos.GetProductName());
+            // The blank part reads as OE, and the ST request makes it ST.
+            Assert.Equal("SG-8018CG 50.000000MHz TJHSB", famos.GetProductName());
 
             blank[0] &= 0xCF;
             famos.Memory2RegValue(blank);

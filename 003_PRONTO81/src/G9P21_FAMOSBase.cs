@@ -192,6 +192,11 @@ namespace PRONTO81
             mSettings.GUIModel = model;
             mSettings.GUIPKG = pkg;
             mSettings.GUIFunction = function;
+            // A blank's XOE_ST is still 0, so an OE/ST blank reads as OE: this write makes it ST.
+            if (Blank4SecondWrite && mSettings.Function == Function.OE && function == Function.ST)
+            {
+                mSettings.Function = Function.ST;
+            }
             mSettings.FreqTolerance = tolerance;
             mSettings.Temperature = temperature;
             mSettings.RiseFallTime = riseFallTime;
