@@ -205,6 +205,12 @@ namespace Tests
             Module1.Esp11PROMDataRead(&settings, 0);
             Assert.Equal(1, Module1.Esp11CalMemPri(&settings, G9P21_FAMOS.Instance));
 
+            // A part that holds nothing is another model, and leaves the next blank whole.
+            Programmer.Page0 = new byte[24];
+            Module1.Esp11PROMDataRead(&settings, 0);
+            Assert.Equal(1, Module1.Esp11CalMemPri(&settings, G9P21_FAMOS.Instance));
+            Assert.Equal(blank, BlankPart(Model.SG_8101));
+
             // The search image is a programmed part.
             Programmer.Page0 = search;
             Module1.Esp11PROMDataRead(&settings, 0);

@@ -179,6 +179,8 @@ namespace PRONTO81
             mSettings.RiseFallTime = riseFallTime;
             mSettings.ASSY = ASSY.PROG_AS_BLANK;
             mSettings.FREQ_PROG = FREQ_PROG.NOT_PROGRAMMED;
+            // A correct blank holds the trim as made, not the last part's.
+            mPROM.REGs["iniDA1T"].SetNextValue(0x3E);
 
             return GetMemory2FirstWriteCore();
         }
@@ -207,6 +209,11 @@ namespace PRONTO81
 
             ErrorWarning.Clear();
             mSettings.ErrorCheck(ref ErrorWarning);
+            // While an error is pending, build nothing: the map stays as the part holds it.
+            if (ErrorWarning.CountError > 0)
+            {
+                return mPROM.GetMem();
+            }
 
             return GetMemory4CSELSearchCore(IsAuthorizedRep);
         }
