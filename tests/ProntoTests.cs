@@ -74,6 +74,12 @@ namespace Tests
             Assert.Throws<Exception>(() => prom.REGs["Six"].Value = 64);
             Assert.Throws<Exception>(() => prom.REGs["One"].SetNextValue(2));
             Assert.Equal(63u, prom.REGs["Six"].Value);
+
+            prom.AddReg("ThirtyOne", new BitPosition(0, 0xFF, 0, 0), 31, 0x7FFFFFFF, 0);
+            prom.AddReg("ThirtyTwo", new BitPosition(0, 0xFF, 0, 0), 32, UInt32.MaxValue, 0);
+            prom.REGs["ThirtyOne"].Value = 0x7FFFFFFF;
+            Assert.Throws<Exception>(() => prom.REGs["ThirtyOne"].Value = 0x80000000);
+            prom.REGs["ThirtyTwo"].Value = UInt32.MaxValue;
         }
 
         [Fact]

@@ -40,8 +40,8 @@ namespace PRONTO
         /// </summary>
         internal void BitWidthCheck(UInt32 value)
         {
-            // Zero width is rejected. For widths of 1 to 31 the value must be below 2^NumBits, so
-            // a width of 3 accepts 0 to 7.
+            // Zero width is rejected. Otherwise the value must be below 2^NumBits, so a width of 3
+            // accepts 0 to 7 and a width of 32 accepts every value.
             if (NumBits == 0)
             {
                 throw new Exception("BitWidth is set as zero.");
@@ -55,9 +55,7 @@ namespace PRONTO
             }
             else
             {
-                // Math.Pow is cast to Int32, so at a width of 32 or more the limit overflows and
-                // no longer reflects the width.
-                if (value >= (Int32)Math.Pow(2, NumBits))
+                if (value >= (UInt64)Math.Pow(2, NumBits))
                 {
                     throw new Exception("Value exceeds register bit width");
                 }

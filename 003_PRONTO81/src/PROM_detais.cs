@@ -76,7 +76,7 @@ namespace PRONTO81
             }
             else
             {
-                if (value >= (int)Math.Pow(2.0, NumBits)) throw new Exception("Value exceeds register bit width");
+                if (value >= (ulong)Math.Pow(2.0, NumBits)) throw new Exception("Value exceeds register bit width");
             }
         }
 
