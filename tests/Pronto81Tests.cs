@@ -144,6 +144,18 @@ namespace Tests
         }
 
         [Fact]
+        public void REG_RegValue2Memory_ChangesOnlyItsOwnBits()
+        {
+            RangeREG reg = new RangeREG(new[] { new BitPosition(0, 0x38, 3, 0) }, 3, 7, 0);
+            reg.Value = 2;
+            byte[] memory = { 0xFF };
+            Assert.True(reg.RegValue2Memory(ref memory));
+            Assert.Equal(0xD7, memory[0]);
+
+            new RangeREG(new[] { new BitPosition(0, 0xFF, 0, 0) }, 32, UInt32.MaxValue, 0).Value = UInt32.MaxValue;
+        }
+
+        [Fact]
         public void GetMemory4CSELSearchGUI_RecordsTheErrorsOfTheRequest()
         {
             famos.Memory2RegValue(Blank(Model.SG_8101, FreqTolerance.ppm20, Temperature.m40p105));

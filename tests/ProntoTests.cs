@@ -61,6 +61,12 @@ namespace Tests
             prom.REGs["N"].Value = 0x1ABCD;
             // Byte 3 belongs to no register and reads back as zero.
             Assert.Equal(new byte[] { 0xCD, 0xAB, 0x0D, 0x00 }, prom.GetMem());
+
+            // Into memory that holds other bits, only the register's own bits change.
+            byte[] memory = { 0xFF, 0xFF, 0xFF, 0xFF };
+            prom.REGs["High"].Value = 0x15;
+            Assert.True(prom.REGs["High"].RegValue2Memory(ref memory));
+            Assert.Equal(new byte[] { 0xFF, 0xFF, 0x57, 0xFF }, memory);
         }
 
         [Fact]

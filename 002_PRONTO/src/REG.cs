@@ -136,13 +136,10 @@ namespace PRONTO
             {
                 if (Memory.Length <= bitPos.Address) return false;
                 Byte TargetBits = (Byte)(((this._regValue >> (Int32)bitPos.BitLeftShift) << (Int32)bitPos.BitRightShift) & bitPos.BitAndMask);
-                // Byte 3 of the little-endian Int32 holds the complement's low byte, the mask to
-                // clear the target bits, when the platform is big-endian. On little-endian it is
-                // the sign byte, 0xFF, so no bits are cleared.
+                // The complement's low byte clears the target bits.
                 Int32 NotTargetBitAndMask = ~bitPos.BitAndMask;
-                Memory[bitPos.Address] &= BitConverter.GetBytes(NotTargetBitAndMask)[3];
-                // Adding rather than OR-ing relies on the target bits having been cleared, as
-                // GetMem does by zeroing memory first.
+                Memory[bitPos.Address] &= (Byte)NotTargetBitAndMask;
+                // Adding rather than OR-ing relies on the target bits having been cleared above.
                 Memory[bitPos.Address] += TargetBits;
             }
             return true;

@@ -139,8 +139,7 @@ namespace PRONTO81
 
         public byte[] GetMem()
         {
-            // Cleared first because registers add their bits into the bytes. Bits that no register
-            // covers come out as zero.
+            // Cleared first, so bits that no register covers come out as zero.
             Array.Clear(Memory, 0, Memory.Length);
             foreach (var reg in REGs)
             {

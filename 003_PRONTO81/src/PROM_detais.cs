@@ -134,7 +134,7 @@ namespace PRONTO81
             uint result = 0;
             foreach (var BitPosition in BitPositions)
             {
-                if (Memory.Length < BitPosition.Address)
+                if (Memory.Length <= BitPosition.Address)
                 {
                     return false;
                 }
@@ -152,7 +152,7 @@ namespace PRONTO81
         {
             foreach (var BitPosition in BitPositions)
             {
-                if (Memory.Length < BitPosition.Address)
+                if (Memory.Length <= BitPosition.Address)
                 {
                     return false;
                 }
@@ -163,9 +163,8 @@ namespace PRONTO81
                                 & BitPosition.BitAndMask);
 
                 var NotMask = ~BitPosition.BitAndMask;
-                Memory[BitPosition.Address] = (byte)(Memory[BitPosition.Address] & BitConverter.GetBytes(NotMask)[3]);
-                // Adding relies on the masked bits already being zero, which GetMem ensures by
-                // clearing the buffer first.
+                Memory[BitPosition.Address] = (byte)(Memory[BitPosition.Address] & (byte)NotMask);
+                // The masked bits are now zero, so adding equals setting them.
                 Memory[BitPosition.Address] += Movebit;
             }
 
