@@ -7,9 +7,23 @@ using Xunit;
 
 namespace Tests
 {
-    public class Pronto81Tests
+    /// <summary>
+    /// The tests run where the decimal separator is a comma, as the host program may.
+    /// </summary>
+    public class Pronto81Tests : IDisposable
     {
         static readonly G9P21_FAMOS famos = G9P21_FAMOS.Instance;
+        readonly CultureInfo culture = CultureInfo.CurrentCulture;
+
+        public Pronto81Tests()
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        }
+
+        public void Dispose()
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         // One step of NFRAC at a 26 MHz reference and the smallest divider of 2.
         const double Step = 26.0 / (1 << 20);
 

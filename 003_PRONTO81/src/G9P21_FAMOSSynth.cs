@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Windows.Forms;
 
 
@@ -943,7 +944,7 @@ namespace PRONTO81
             if (!IsBlank4SecondWrite())
             {
                 // The frequency is printed with six decimals, for example "27.000000MHz ".
-                productName += string.Format("{0:F6}MHz ", mSettings.OutputFrequency);
+                productName += string.Format(CultureInfo.InvariantCulture, "{0:F6}MHz ", mSettings.OutputFrequency);
                 productName += GetSuffix8101();
             }
 
@@ -984,7 +985,7 @@ namespace PRONTO81
 
             if (!IsBlank4SecondWrite())
             {
-                productName += string.Format("{0:F6}MHz ", mSettings.OutputFrequency);
+                productName += string.Format(CultureInfo.InvariantCulture, "{0:F6}MHz ", mSettings.OutputFrequency);
                 productName += GetSuffix8101();
             }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace PRONTO81
@@ -62,7 +63,7 @@ namespace PRONTO81
             // Group 2 is the package, group 3 the MHz value, and group 5 the four or five letters
             // after T: tolerance, temperature, function, rise/fall. The 5th letter is matched but
             // not read. "SG-*" allows any number of hyphens.
-            String regex1 = @"^(SG-*8101)(CA|CB|CE|CG|CGA|CJ)[\s_]*(\d{1,3}(\.\d{1,6})*)[\s_]*MHz[\s_]*T([A-Z]{4,5})";
+            String regex1 = @"^(SG-*8101)(CA|CB|CE|CG|CGA|CJ)[\s_]*(\d{1,3}(\.\d{1,6})?)[\s_]*MHz[\s_]*T([A-Z]{4,5})";
             return Regex.IsMatch(ProductName, regex1);
         }
 
@@ -70,7 +71,7 @@ namespace PRONTO81
         {
             // Groups 5 to 8 are single letters for tolerance, temperature, function and rise/fall.
             // The pattern fixes tolerance to J and temperature to H.
-            String regex1 = @"^(SG-*8018)(CA|CB|CE|CG|CJ)[\s_]*(\d{1,3}(\.\d{1,6})*)[\s_]*MHz[\s_]*T(J)(H)([A-Z])([A-Z])";
+            String regex1 = @"^(SG-*8018)(CA|CB|CE|CG|CJ)[\s_]*(\d{1,3}(\.\d{1,6})?)[\s_]*MHz[\s_]*T(J)(H)([A-Z])([A-Z])";
             return Regex.IsMatch(ProductName, regex1);
         }
 
@@ -78,7 +79,7 @@ namespace PRONTO81
         {
             // Group 5 is the spread code (C or D, a digit, any character). Group 6 holds 5 or 6
             // letters: function, temperature, modulation rate, profile, rise/fall.
-            String regex1 = @"^(SG-*9101)(CA|CB|CE|CG|CGA|CJ)[\s_]*(\d{1,3}(\.\d{1,6})*)[\s_]*MHz[\s_]*([CD]\d.)([A-Z]{5,6})";
+            String regex1 = @"^(SG-*9101)(CA|CB|CE|CG|CGA|CJ)[\s_]*(\d{1,3}(\.\d{1,6})?)[\s_]*MHz[\s_]*([CD]\d.)([A-Z]{5,6})";
             return Regex.IsMatch(ProductName, regex1);
         }
 
@@ -110,7 +111,7 @@ namespace PRONTO81
             MatchCollection mc = null;
             // The pattern without ^ must stay in step with IsValidProductName8101's groups,
             // because groups are read by index. The validity check already ran, so mc[0] exists.
-            String regex1 = @"(SG-*8101)(CA|CB|CE|CG|CGA|CJ)[\s_]*(\d{1,3}(\.\d{1,6})*)[\s_]*MHz[\s_]*T([A-Z]{4,5})";
+            String regex1 = @"(SG-*8101)(CA|CB|CE|CG|CGA|CJ)[\s_]*(\d{1,3}(\.\d{1,6})?)[\s_]*MHz[\s_]*T([A-Z]{4,5})";
             mc = Regex.Matches(ProductName, regex1);
 
             Model = Model.SG_8101;
@@ -129,9 +130,8 @@ namespace PRONTO81
                 GUIPKG = PkgTable[mc[0].Groups[2].Value];
             }
 
-            // Double.Parse uses the current culture, so a comma-decimal culture reads "."
-            // differently.
-            OutputFrequency = Double.Parse(mc[0].Groups[3].Value);
+            // The part number always writes "." as the decimal separator, whatever the culture.
+            OutputFrequency = Double.Parse(mc[0].Groups[3].Value, CultureInfo.InvariantCulture);
 
             if (FreqToleranceTable.ContainsKey(mc[0].Groups[5].Value.Substring(0,1)))
             {
@@ -189,7 +189,7 @@ namespace PRONTO81
                 return false;
             }
             MatchCollection mc = null;
-            String regex1 = @"(SG-*8018)(CA|CB|CE|CG|CJ)[\s_]*(\d{1,3}(\.\d{1,6})*)[\s_]*MHz[\s_]*T(J)(H)([A-Z])([A-Z])";
+            String regex1 = @"(SG-*8018)(CA|CB|CE|CG|CJ)[\s_]*(\d{1,3}(\.\d{1,6})?)[\s_]*MHz[\s_]*T(J)(H)([A-Z])([A-Z])";
             mc = Regex.Matches(ProductName, regex1);
             Model = Model.SG_8018;
             GUIModel = Model.SG_8018;
@@ -205,7 +205,7 @@ namespace PRONTO81
                 GUIPKG = PkgTable[mc[0].Groups[2].Value];
             }
 
-            OutputFrequency = Double.Parse(mc[0].Groups[3].Value);
+            OutputFrequency = Double.Parse(mc[0].Groups[3].Value, CultureInfo.InvariantCulture);
 
             if (FreqToleranceTable.ContainsKey(mc[0].Groups[5].Value))
             {
@@ -262,7 +262,7 @@ namespace PRONTO81
             }
 
             MatchCollection mc = null;
-            String regex1 = @"(SG-*9101)(CA|CB|CE|CG|CGA|CJ)[\s_]*(\d{1,3}(\.\d{1,6})*)[\s_]*MHz[\s_]*([CD]\d.)([A-Z]{5,6})";
+            String regex1 = @"(SG-*9101)(CA|CB|CE|CG|CGA|CJ)[\s_]*(\d{1,3}(\.\d{1,6})?)[\s_]*MHz[\s_]*([CD]\d.)([A-Z]{5,6})";
             mc = Regex.Matches(ProductName, regex1);
 
             Model = Model.SG_9101;
@@ -279,7 +279,7 @@ namespace PRONTO81
                 GUIPKG = PRONTO81.PKG.UNDEFINED;
             }
 
-            OutputFrequency = Double.Parse(mc[0].Groups[3].Value);
+            OutputFrequency = Double.Parse(mc[0].Groups[3].Value, CultureInfo.InvariantCulture);
 
             if (SpreadTable.ContainsKey(mc[0].Groups[5].Value))
             {
@@ -339,9 +339,9 @@ namespace PRONTO81
                 RiseFallTime = PRONTO81.RiseFallTime.UNDEFINED;
             }
 
-            // Unlike 8101/8018, the spread and modulation fields are not checked here and may
-            // remain UNDEFINED.
-            return Undefined_Sign_Check();
+            // A spread or modulation code that is not in its table fails the parse too.
+            return Undefined_Sign_Check() && SpreadType != PRONTO81.SPREAD_TYPE.UNDEFINED &&
+                ModulationFrequency != PRONTO81.MODULATION_FREQUENCY.UNDEFINED && ModulationProfile != PRONTO81.MODULATION_PROFILE.UNDEFINED;
         }
 
         /// <summary>
