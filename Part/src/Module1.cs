@@ -224,19 +224,15 @@ internal partial class Module1
         // Set the reference frequency after loading memory and before reading the output
         // frequencies, so that they are worked out from it.
         famos.ReferenceFrequency = *(double*)(data + 344);
-        PRONTO.Model model = famos.GetDUTModel();
-        PRONTO.VCC vcc = famos.GetVCC;
-        PRONTO.OE_Polarity oePolarity = famos.GetOE_Polarity;
-        PRONTO.OUT_Disable outDisable = famos.GetOUT_Disable;
         *(int*)(data + 60) = (int)famos.GetI2C_SlvAdrs;
         *(double*)(data + 312) = famos.GetOutputFrequency()[0];
         *(double*)(data + 320) = famos.GetOutputFrequency()[1];
         *(double*)(data + 328) = famos.GetOutputFrequency()[2];
         *(double*)(data + 336) = famos.GetOutputFrequency()[3];
-        *(int*)(data + 40) = (int)model;
-        *(int*)(data + 52) = (int)vcc;
-        *(int*)(data + 44) = (int)oePolarity;
-        *(int*)(data + 48) = (int)outDisable;
+        *(int*)(data + 40) = (int)famos.GetDUTModel();
+        *(int*)(data + 52) = (int)famos.GetVCC;
+        *(int*)(data + 44) = (int)famos.GetOE_Polarity;
+        *(int*)(data + 48) = (int)famos.GetOUT_Disable;
         // Bit 8 in the status byte at offset 356 stays set between calls, so once any flag is
         // recorded this method keeps returning 8.
         if (data[356] != 0)
@@ -301,7 +297,7 @@ internal partial class Module1
     {
         byte* data = (byte*)pSG8101data;
         G9P21data.SetAgency((uint)(*(int*)(data + 2064)));
-        G9P21data.RegisterCSEL((uint)data[528]);
+        G9P21data.RegisterCSEL(data[528]);
         return 0;
     }
 
@@ -458,13 +454,13 @@ internal partial class Module1
         System.Version version = System.Environment.Version;
         // Fields go in the order Build, Major, Minor, Revision, which does not follow Version's
         // own order.
-        if ((object)version != null)
+        if (version != null)
         {
             int* fields = (int*)rsDNversion;
             fields[0] = version.Build;
             fields[1] = version.Major;
             fields[2] = version.Minor;
-            fields[3] = System.Environment.Version.Revision;
+            fields[3] = version.Revision;
         }
         return 0;
     }
