@@ -10,7 +10,6 @@ namespace PRONTO81
     {
         public void CalcPLLSettings(Double OutputFrequency)
         {
-            _ReferenceFrequency = ReferenceFrequency;
             _OutputFrequency = OutputFrequency;
 
             // Above 170 MHz, ODIV is 0 and N is set for 170 MHz rather than for the request.
@@ -19,7 +18,7 @@ namespace PRONTO81
             if (_OutputFrequency > 170.0)
             {
                 _ODIV = 0;
-                _N = 170.0 * Math.Pow(2.0, (Double)(_ODIV + 1)) / _ReferenceFrequency;
+                _N = 170.0 * Math.Pow(2.0, _ODIV + 1) / _ReferenceFrequency;
                 return;
             }
             // Below 0.67 MHz, ODIV is 7 and N is set for 0.67 MHz. Example: with ODIV 7 the VCO is
@@ -27,7 +26,7 @@ namespace PRONTO81
             if (_OutputFrequency < 0.67)
             {
                 _ODIV = 7;
-                _N = 0.67 * Math.Pow(2.0, (Double)(_ODIV + 1)) / _ReferenceFrequency;
+                _N = 0.67 * Math.Pow(2.0, _ODIV + 1) / _ReferenceFrequency;
                 return;
             }
 
@@ -54,18 +53,17 @@ namespace PRONTO81
             // Decodes the registers: NINT_REG holds the integer part minus 6, and NFRAC_REG holds
             // the fraction in 2^-19 steps. The 2^-20 term puts N at the middle of the step, which
             // matches the -0.5 used in NFRAC_REG.
-            _N = (Double)NINT_REG + 6 + (Double)NFRAC_REG / Math.Pow(2.0, 19.0) + Math.Pow(2.0, -20.0);
-            _ReferenceFrequency = _OutputFrequency * Math.Pow(2.0, (Double)(_ODIV + 1)) / _N;
+            _N = (Double)NINT_REG + 6 + NFRAC_REG / Math.Pow(2.0, 19.0) + Math.Pow(2.0, -20.0);
+            _ReferenceFrequency = _OutputFrequency * Math.Pow(2.0, _ODIV + 1) / _N;
         }
 
         public void CalcOutputFrequency(UInt32 ODIV, UInt32 NINT_REG, UInt32 NFRAC_REG)
         {
             // Needs ReferenceFrequency set before the call. Only ODIV and N come from the
             // arguments.
-            _OutputFrequency = OutputFrequency;
             _ODIV = ODIV;
-            _N = (Double)NINT_REG + 6 + (Double)NFRAC_REG / Math.Pow(2.0, 19.0) + Math.Pow(2.0, -20.0);
-            _OutputFrequency = _ReferenceFrequency * _N / Math.Pow(2.0, (Double)(_ODIV + 1));
+            _N = (Double)NINT_REG + 6 + NFRAC_REG / Math.Pow(2.0, 19.0) + Math.Pow(2.0, -20.0);
+            _OutputFrequency = _ReferenceFrequency * _N / Math.Pow(2.0, _ODIV + 1);
         }
 
 
@@ -76,7 +74,7 @@ namespace PRONTO81
                 _N = value;
                 // Setting N recomputes the output from the current reference and ODIV, so set
                 // those first.
-                _OutputFrequency = _N * _ReferenceFrequency / Math.Pow(2.0, (Double)(_ODIV + 1));
+                _OutputFrequency = _N * _ReferenceFrequency / Math.Pow(2.0, _ODIV + 1);
             }
             get
             {
@@ -109,7 +107,7 @@ namespace PRONTO81
         {
             get
             {
-                return _OutputFrequency * Math.Pow(2.0, (Double)(_ODIV + 1));
+                return _OutputFrequency * Math.Pow(2.0, _ODIV + 1);
             }
         }
 
