@@ -187,8 +187,8 @@ namespace PRONTO81
             string tsencerTuning_Check, VCXO_KvMeasure_Check, Xtal_1stRotationMeasure_Check;
             string current1_check;
 
-            string strManMode;
-            string safix;
+            string outputFreqOffset;
+            string chipID;
 
             tsencerTuning_Check = "";
             VCXO_KvMeasure_Check = "";
@@ -198,30 +198,30 @@ namespace PRONTO81
             freqDrift2_check = "";
             current1_check = "";
 
-            #region Safix Selection
+            #region Chip ID and Offset Selection
             // The offset is -20 ppm only for CG_AUTOMOTIVE combined with -40 to 125 and 50 ppm.
             // Every other combination, and every other package, writes 0.
             if (mSettings.PKG == PKG.CG_AUTOMOTIVE)
             {
-                safix = "2G002-A2";
+                chipID = "2G002-A2";
 
                 if (mSettings.Temperature == Temperature.m40p125 && mSettings.FreqTolerance == FreqTolerance.ppm50)
                 {
-                    strManMode = "-20";
+                    outputFreqOffset = "-20";
                 }
                 else
                 {
-                    strManMode = "0";
+                    outputFreqOffset = "0";
                 }
             }
             else
             {
-                safix = "G9P21-A2";
+                chipID = "G9P21-A2";
 
-                strManMode = "0";
+                outputFreqOffset = "0";
             }
 
-            #endregion Safix Selection
+            #endregion Chip ID and Offset Selection
 
             #region //PKG
             switch (mSettings.PKG)
@@ -492,7 +492,7 @@ namespace PRONTO81
             specStr += $"//      Date:    {DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}" + Environment.NewLine;
             specStr += "//------------------------------------------------------------" + Environment.NewLine;
 
-            specStr += $"SpecFileVersion,{FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion.ToString().Replace(".", "")}" + Environment.NewLine;
+            specStr += $"SpecFileVersion,{FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion.Replace(".", "")}" + Environment.NewLine;
             // This field uses a different date format from the comment header, yyyy/M/d H:mm, with
             // the time included.
             specStr += $"GenerationDate,{DateTime.Now.ToString("yyyy/M/d H:mm", CultureInfo.InvariantCulture)}" + Environment.NewLine;
@@ -503,7 +503,7 @@ namespace PRONTO81
             // Numbers and dates are written in the invariant culture, so no decimal comma splits a
             // field.
             specStr += FormattableString.Invariant($"OutputFreq,{mSettings.OutputFrequency:F6},[MHz]") + Environment.NewLine;
-            specStr += $"OutputFreqOffset,{strManMode},[ppm]" + Environment.NewLine;
+            specStr += $"OutputFreqOffset,{outputFreqOffset},[ppm]" + Environment.NewLine;
             specStr += $"MPBlankFreq,{current1_check},[MHz]" + Environment.NewLine;
             specStr += "XtalFreq,-5000,[ppm]" + Environment.NewLine;
             specStr += $"Safix,{GetSuffix()}" + Environment.NewLine;
@@ -565,7 +565,7 @@ namespace PRONTO81
 
             specStr += $"Drift_Statable_time,{driftStablelaTime},msec" + Environment.NewLine;
 
-            specStr += $"ChipID_Cheak,ON,{safix}" + Environment.NewLine;
+            specStr += $"ChipID_Cheak,ON,{chipID}" + Environment.NewLine;
 
             specStr += $"TsencerTuning,{tsencerTuning_Check},{tsencer_Swingtime},{tsencer_settime}" + Environment.NewLine;
             specStr += $"VCXO_KvMeasure,{VCXO_KvMeasure_Check},{vco_Swingtime},{vco_settime}" + Environment.NewLine;
