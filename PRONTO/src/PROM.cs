@@ -183,7 +183,6 @@ namespace PRONTO
             {
                 StringBuilder stringBuilder = new StringBuilder();
                 stringBuilder.AppendFormat("{0}: {1}", kv.Key, kv.Value.Value);
-                continue;
             }
             return;
         }

@@ -227,7 +227,7 @@ namespace PRONTO81
 
     class RangeREG : REG
     {
-        private uint MaxRuleValue = 0xffffffff;
+        private uint MaxRuleValue = uint.MaxValue;
         private uint MinRuleValue;
         public override bool IsOutOfRule()
         {
